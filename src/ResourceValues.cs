@@ -133,7 +133,7 @@ namespace JetBrains.Launcher.Msil
 				{
 					if (string.IsNullOrWhiteSpace(sMaybePathToZipFile)) return null;
 					if (!File.Exists(sMaybePathToZipFile)) return null;
-					var zipfile = ZipFile.TryOpenFile(sMaybePathToZipFile);
+					var zipfile = new ZipFile(sMaybePathToZipFile);
 					if (zipfile == null) return null;
 					return new ZipResSource(zipfile);
 				}

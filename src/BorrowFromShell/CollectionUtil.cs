@@ -53,11 +53,12 @@ namespace JetBrains.Launcher.Msil.BorrowFromShell
 
 			// ReSharper disable InlineOutVariableDeclaration
 			var begin = index;
-			// With length 0, end is below begin and the search returns ~0, i.e. insert at index 0.
+			// With length 0, end is below begin and the search returns ~index, i.e. insert at the
+			// range's start.
 			var end   = index + length - 1;
 			BinarySearchResult<TItem>? outResult = null;
 			if (begin > end)
-				outResult = new BinarySearchResult<TItem>(list, -1);
+				outResult = new BinarySearchResult<TItem>(list, ~begin);
 			else
 				switch (which)
 				{
