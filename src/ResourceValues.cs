@@ -1,13 +1,9 @@
-#pragma warning disable 618, 114, 108
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using System.Xml.Schema;
 using ICSharpCode.SharpZipLib.Zip;
-using JetBrains.Launcher.Msil;
 using JetBrains.Launcher.Msil.BorrowFromShell;
-using JetBrains.Launcher.Msil.SharpZipLib;
 
 namespace JetBrains.Launcher.Msil
 {

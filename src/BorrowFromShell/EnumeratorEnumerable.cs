@@ -1,10 +1,5 @@
-#pragma warning disable 618, 114, 108
 using System;
 using System.Collections;
-using System.Collections.Generic;
-using JetBrains.Launcher.Msil.BorrowFromShell;
-using Microsoft.Win32;
-using System.Runtime.CompilerServices;
 
 namespace JetBrains.Launcher.Msil.BorrowFromShell
 {

@@ -5,7 +5,7 @@ namespace JetBrains.Launcher.Msil.SharpZipLib
 	/// <summary>
 	/// Carries no data; the constructor arguments exist only in the attribute declaration metadata.
 	/// </summary>
-	[global::System.AttributeUsage(AttributeTargets.Assembly)]
+	[AttributeUsage(AttributeTargets.Assembly)]
 	internal class ThirdPartyLicenseAttribute : Attribute
 	{
 		public ThirdPartyLicenseAttribute(string product, string text)
