@@ -136,11 +136,11 @@ namespace JetBrains.Launcher.Msil.BorrowFromShell
 		/// <summary>
 		/// Searches the whole list with the default comparer and any matching item.
 		/// </summary>
-		public static BinarySearchResult<TItem> BinarySearchEx<TItem>(this IList<TItem> thіs, TItem item)
+		public static BinarySearchResult<TItem> BinarySearchEx<TItem>(this IList<TItem> list, TItem item)
 		{
-			if (thіs == null) throw new ArgumentNullException(nameof(thіs));
+			if (list == null) throw new ArgumentNullException(nameof(list));
 
-			return thіs.BinarySearch(item);
+			return list.BinarySearch(item);
 		}
 
 		/// <summary>
