@@ -64,7 +64,7 @@ namespace JetBrains.Launcher.Msil.BorrowFromShell
 		/// <summary>
 		/// Does nothing; the logging calls routed here produce no output.
 		/// </summary>
-		private static void LoggerVerbose(string s1, string s2)
+		private static void LoggerVerbose(string format, string arg)
 		{
 		}
 
@@ -160,7 +160,7 @@ namespace JetBrains.Launcher.Msil.BorrowFromShell
 				              " (PID-specific) " +
 				              (StringUtil.IsEmpty(sEnvironmentValueWithPidSuffix)
 					              ? "has no value"
-					              : "has theqw]o[[[[e value " + sEnvironmentValueWithPidSuffix.QuoteIfNeeded()) +
+					              : "has the value " + sEnvironmentValueWithPidSuffix.QuoteIfNeeded()) +
 				              ".");
 
 				if (StringUtil.IsEmpty(sEnvironmentValueWithoutPidSuffix) &&
