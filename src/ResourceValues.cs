@@ -129,9 +129,7 @@ namespace JetBrains.Launcher.Msil
 				{
 					if (string.IsNullOrWhiteSpace(sMaybePathToZipFile)) return null;
 					if (!File.Exists(sMaybePathToZipFile)) return null;
-					var zipfile = new ZipFile(sMaybePathToZipFile);
-					if (zipfile == null) return null;
-					return new ZipResSource(zipfile);
+					return new ZipResSource(new ZipFile(sMaybePathToZipFile));
 				}
 				catch (ZipException)
 				{
@@ -156,7 +154,7 @@ namespace JetBrains.Launcher.Msil
 
 		#endregion
 
-		#region Action codes
+		#region Resource identifiers
 
 		/// <summary>
 		/// The RT_RCDATA numbers must match the ids the resources were built with; changing one
