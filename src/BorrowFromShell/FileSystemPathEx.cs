@@ -126,7 +126,7 @@ namespace JetBrains.Launcher.Msil.BorrowFromShell
 			// directory/file names: 256 (MAX_PATH) - 8 (8.3) - 1 (NULL) = 247.
 			if (path.Length <= OldMaxPath) return path;
 
-			if (path[0] == '\\' && path[1] == '\\')
+			if (path[0] == DirectorySeparatorChar && path[1] == DirectorySeparatorChar)
 			{
 				// A path already starting with \\? is returned as is.
 				if (path[2] == '?') return path;
